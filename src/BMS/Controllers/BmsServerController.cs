@@ -1,0 +1,58 @@
+using Allelor.Bms.Filters;
+using Allelor.Core.Filters;
+using Allelor.Core.Ioc;
+using Allelor.Core.Services;
+using Allelor.Core.Support;
+using Microsoft.AspNetCore.Mvc;
+
+namespace Allelor.Bms.Controllers
+{
+    [Route("/api/allelor/bms/server/")]
+    [BmsIpVerify]
+    [BmsRequestSign]
+    [BmsAuthorize]
+    public class BmsServerController : ControllerBase
+    {
+        [AllelorInject]
+        public DbService db { get; set; }
+
+        [AllelorInject]
+        public FileStorageService fileStorage { get; set; }
+
+        [Route("upload")]
+        [HttpPost]
+        public async Task<ApiResult> upload([FromForm] string isRandomFileName)
+        {
+            try
+            {
+                string accessPath = await fileStorage.save(Request.Form.Files[0], isRandomFileName == "1");
+                return !string.IsNullOrEmpty(accessPath) ? ApiResult.toSuccess(null).addData("path", accessPath) : ApiResult.toFail("上传失败,未知错误!");
+            }
+            catch (Exception ex)
+            {
+                return ApiResult.toFail(ex.Message);
+            }
+
+        }
+
+        [HttpGet("db/tables")]
+        public ApiResult getTables()
+        {
+            string sql = "SELECT TABLE_NAME `name`,TABLE_COMMENT `desc` FROM information_schema.`TABLES` where TABLE_SCHEMA = @dataBase";
+            return ApiResult.toSuccess(db.query(sql, new { dataBase = db.database}));
+        }
+
+        [HttpGet("db/{tabelName}/fields")]
+        public ApiResult getFieldsByTableName(string tabelName)
+        {
+            string sql = @"SELECT TABLE_NAME AS table_name, COLUMN_NAME `name`, 
+                        COLUMN_COMMENT `desc`, DATA_TYPE `type`,
+                        COLUMN_DEFAULT default_value,
+                        CASE `IS_NULLABLE`  WHEN 'NO' THEN 1 ELSE 0 END `required`,
+                        CASE `COLUMN_KEY`  WHEN 'PRI' THEN 1 ELSE 0 END `primary`
+                        FROM information_schema.`COLUMNS`
+                        WHERE TABLE_NAME = @tabelName and TABLE_SCHEMA = @tableSchema";
+            return ApiResult.toSuccess(db.query(sql, new { tabelName = tabelName, tableSchema = db.database }));
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Allelor.Bms.DataviewMapping
+{
+    public class ValidationRules
+    {
+        public string required = "";
+       
+    }
+}
