@@ -1,4 +1,5 @@
 using Allelor.Bms.Filters;
+using Allelor.Bms.Services;
 using Allelor.Core.Filters;
 using Allelor.Core.Ioc;
 using Allelor.Core.Services;
@@ -17,7 +18,7 @@ namespace Allelor.Bms.Controllers
         public DbService db { get; set; }
 
         [AllelorInject]
-        public FileStorageService fileStorage { get; set; }
+        public BmsUploadService fileStorage { get; set; }
 
         [Route("upload")]
         [HttpPost]
@@ -25,7 +26,7 @@ namespace Allelor.Bms.Controllers
         {
             try
             {
-                string accessPath = await fileStorage.save(Request.Form.Files[0], isRandomFileName == "1");
+                string accessPath = fileStorage.save(Request.Form.Files[0], isRandomFileName == "1");
                 return !string.IsNullOrEmpty(accessPath) ? ApiResult.toSuccess(null).addData("path", accessPath) : ApiResult.toFail("上传失败,未知错误!");
             }
             catch (Exception ex)
