@@ -68,8 +68,12 @@ public class AppFixture : WebApplicationFactory<Program>
 
     public JObject send(HttpRequestMessage message)
     {
-        var response = client.SendAsync(message).Result;
-        return JObject.Parse(response.Content.ReadAsStringAsync().Result);
+        return JObject.Parse(client.SendAsync(message).Result.Content.ReadAsStringAsync().Result);
+    }
+
+    public HttpResponseMessage raw(HttpMethod method, string path, object body = null)
+    {
+        return client.SendAsync(request(method, path, body, adminToken)).Result;
     }
 
     public JObject send(HttpMethod method, string path, object body = null, string token = null)

@@ -47,7 +47,7 @@ namespace Allelor.Bms.Dataviews
             // The field name passed to the select is used exactly as written and must match a
             // column of that collection.
             dataview.form.addColumn("administrator_id", "管理员昵称")
-                .setComponent("AllelorSelect", new { collection = "sysAdminMan", field = "nickame" });
+                .setComponent("AllelorSelect", new { collection = "sysAdminMan", field = "nickName" });
             dataview.form.addColumn("ip", "登录IP");
             // defaultValue is set as a plain string, so it is exported as-is; "3" preselects the
             // matching option.
