@@ -28,9 +28,10 @@ SQL
 mariadb allelor < db/schema.sql
 
 mkdir -p .mail/tmp .mail/new .mail/cur
-if ! (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null; then
-  # Debian's python3-aiosmtpd is the real SMTP server here; its Mailbox handler writes a Maildir.
-  # /usr/bin/python3 is Debian's own interpreter, the one that package installs into.
-  nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$top/.mail" >/dev/null 2>&1 &
-  for _ in $(seq 30); do (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null && break; sleep 1; done
-fi
+# Debian's python3-aiosmtpd is the real SMTP server here; its Mailbox handler writes a Maildir.
+# /usr/bin/python3 is Debian's own interpreter, the one that package installs into. One started
+# earlier, perhaps for another checkout, gives way to this one.
+pkill -f 'aiosmtpd -n -l 127.0.0.1:2525' || true
+sleep 1
+nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$top/.mail" >/dev/null 2>&1 &
+for _ in $(seq 30); do (exec 3<>/dev/tcp/127.0.0.1/2525) 2>/dev/null && break; sleep 1; done
