@@ -102,28 +102,29 @@ public class AppFixture : WebApplicationFactory<Program>
         return Uri.EscapeDataString(Convert.ToBase64String(bytes));
     }
 
-    public long execute(string sql, object param = null)
+    private MySqlCommand command(string sql, object param)
     {
-        using var connection = new MySqlConnection(configuration.GetConnectionString("allelor"));
+        var connection = new MySqlConnection(configuration.GetConnectionString("allelor"));
         connection.Open();
-        using var command = new MySqlCommand(sql, connection);
+        var command = new MySqlCommand(sql, connection);
         foreach (var property in param?.GetType().GetProperties() ?? [])
         {
             command.Parameters.AddWithValue("@" + property.Name, property.GetValue(param));
         }
+        command.Disposed += (_, _) => connection.Dispose();
+        return command;
+    }
+
+    public long execute(string sql, object param = null)
+    {
+        using var command = this.command(sql, param);
         command.ExecuteNonQuery();
         return command.LastInsertedId;
     }
 
     public string scalar(string sql, object param = null)
     {
-        using var connection = new MySqlConnection(configuration.GetConnectionString("allelor"));
-        connection.Open();
-        using var command = new MySqlCommand(sql, connection);
-        foreach (var property in param?.GetType().GetProperties() ?? [])
-        {
-            command.Parameters.AddWithValue("@" + property.Name, property.GetValue(param));
-        }
+        using var command = this.command(sql, param);
         return command.ExecuteScalar()?.ToString();
     }
 

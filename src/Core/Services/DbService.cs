@@ -32,24 +32,24 @@ public class DbService : IDisposable
 
     public string database => connection.Database;
 
+    /// <summary>
+    /// The @ parameters of a statement: a dictionary as it is, else the properties of an anonymous object.
+    /// </summary>
+    private static Dictionary<string, object> parameters(object param)
+    {
+        return param as Dictionary<string, object>
+            ?? param?.GetType().GetProperties().ToDictionary(property => property.Name, property => property.GetValue(param))
+            ?? new Dictionary<string, object>();
+    }
+
     private MySqlCommand command(string sql, object param)
     {
         var cmd = connection.CreateCommand();
         cmd.CommandText = sql;
         cmd.Transaction = transaction;
-        if (param is IDictionary<string, object> values)
+        foreach (var value in parameters(param))
         {
-            foreach (var value in values)
-            {
-                cmd.Parameters.AddWithValue("@" + value.Key, value.Value ?? DBNull.Value);
-            }
-        }
-        else if (param != null)
-        {
-            foreach (var property in param.GetType().GetProperties())
-            {
-                cmd.Parameters.AddWithValue("@" + property.Name, property.GetValue(param) ?? DBNull.Value);
-            }
+            cmd.Parameters.AddWithValue("@" + value.Key, value.Value ?? DBNull.Value);
         }
         return cmd;
     }
@@ -113,14 +113,7 @@ public class DbService : IDisposable
 
     private List<Dictionary<string, object>> queryPageList(string sql, int pageNo, int pageSize, object param)
     {
-        var values = new Dictionary<string, object>();
-        if (param != null)
-        {
-            foreach (var property in param.GetType().GetProperties())
-            {
-                values[property.Name] = property.GetValue(param);
-            }
-        }
+        var values = new Dictionary<string, object>(parameters(param));
         values["pageOffset"] = (Math.Max(pageNo, 1) - 1) * pageSize;
         values["pageSize"] = pageSize;
         return query(sql + " LIMIT @pageOffset, @pageSize", values);
