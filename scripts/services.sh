@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Installs (Debian's packages) and starts what the program needs on this machine: MariaDB with
-# db/schema.sql loaded afresh into the database "allelor", and an SMTP server (aiosmtpd) on
+# db/schema.sql loaded into the database "allelor" where it is missing (afresh, dropping what was
+# there, with --fresh), and an SMTP server (aiosmtpd) on
 # 127.0.0.1:2525 that stores every mail in the Maildir .mail/ of this checkout.
 set -euo pipefail
 top=$(cd "$(dirname "$0")/.." && pwd)
@@ -17,15 +18,19 @@ if ! mariadb-admin ping >/dev/null 2>&1; then
   for _ in $(seq 30); do mariadb-admin ping >/dev/null 2>&1 && break; sleep 1; done
 fi
 
+if [ "${1:-}" = "--fresh" ]; then
+  mariadb -e 'DROP DATABASE IF EXISTS allelor'
+fi
+if ! mariadb -e 'USE allelor' 2>/dev/null; then
+  mariadb -e 'CREATE DATABASE allelor CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci'
+  mariadb allelor < db/schema.sql
+fi
 mariadb <<'SQL'
-DROP DATABASE IF EXISTS allelor;
-CREATE DATABASE allelor CHARACTER SET utf8mb4 COLLATE utf8mb4_general_ci;
 CREATE USER IF NOT EXISTS 'allelor'@'localhost' IDENTIFIED BY 'allelor';
 CREATE USER IF NOT EXISTS 'allelor'@'127.0.0.1' IDENTIFIED BY 'allelor';
 GRANT ALL PRIVILEGES ON allelor.* TO 'allelor'@'localhost';
 GRANT ALL PRIVILEGES ON allelor.* TO 'allelor'@'127.0.0.1';
 SQL
-mariadb allelor < db/schema.sql
 
 mkdir -p .mail/tmp .mail/new .mail/cur
 # Debian's python3-aiosmtpd is the real SMTP server here; its Mailbox handler writes a Maildir.
