@@ -23,7 +23,7 @@ public class BmsAdminService
     /// <summary>
     /// 一个有效且未删除的管理员 (含密码), 没有时为 null
     /// </summary>
-    public AdminDto findAdmin(string where, object param)
+    private AdminDto findAdmin(string where, object param)
     {
         var row = db.query($@"SELECT id, account, email, password, nick_name AS nickName, avatar_path AS avatarPath,
                 error_count AS errorCount, is_lock AS isLock, unlock_datetime AS unlockDatetime, is_super AS isSuper
@@ -34,6 +34,14 @@ public class BmsAdminService
     public AdminDto getAdmin(long id)
     {
         return findAdmin("id=@id", new { id });
+    }
+
+    /// <summary>
+    /// 按账号或邮箱
+    /// </summary>
+    public AdminDto getAdminByAccount(string account)
+    {
+        return findAdmin("account=@account OR email=@account", new { account });
     }
 
     /// <summary>
@@ -58,7 +66,7 @@ public class BmsAdminService
     /// </summary>
     public void resetPassword(string account)
     {
-        var admin = findAdmin("account=@account OR email=@account", new { account }) ?? throw new Exception("账号不存在");
+        var admin = getAdminByAccount(account) ?? throw new Exception("账号不存在");
         var password = createPassword();
         db.beginTransaction();
         try

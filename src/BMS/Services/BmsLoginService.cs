@@ -40,7 +40,7 @@ public class BmsLoginService
     public LoginResultDto login(LoginDataDto data, string ip)
     {
         var result = new LoginResultDto { message = "账号或密码错误" };
-        var admin = string.IsNullOrEmpty(data.account) ? null : bmsAdminService.findAdmin("account=@account OR email=@account", new { data.account });
+        var admin = string.IsNullOrEmpty(data.account) ? null : bmsAdminService.getAdminByAccount(data.account);
         loginLog.ip = ip;
         loginLog.status = "1";
         loginLog.administratorId = admin?.id ?? 0;
