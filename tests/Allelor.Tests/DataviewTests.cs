@@ -225,6 +225,9 @@ public class DataviewTests(AppFixture app)
             .ToDictionary(col => col, col => col.Contains("mail") ? $"walk-{name}@localhost" : col == "define" ? "{}" : "1");
         var recId = app.call(HttpMethod.Post, $"server/data/{name}/save", record)["recId"]!.ToString();
         Assert.NotEqual("0", recId);
+        var edit = (JObject)app.call(HttpMethod.Get, $"server/data/{name}/{recId}")["data"]!;
+        Assert.Equal(recId, edit["id"]!.ToString());
+        Assert.Equal(recId, app.call(HttpMethod.Post, $"server/data/{name}/save", edit)["recId"]!.ToString());
         Assert.Equal("1", app.call(HttpMethod.Delete, $"server/data/{name}/{recId}")["count"]!.ToString());
     }
 

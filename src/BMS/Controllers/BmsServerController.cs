@@ -22,6 +22,7 @@ namespace Allelor.Bms.Controllers
 
         [Route("upload")]
         [HttpPost]
+        [DisableRequestSizeLimit]
         public async Task<ApiResult> upload([FromForm] string isRandomFileName)
         {
             try

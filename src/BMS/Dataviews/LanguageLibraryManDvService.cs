@@ -25,6 +25,7 @@ namespace Allelor.Bms.Dataviews
 
             dataview.form.title = "语言库";
             dataview.form.name = "allelor_language_library";
+            dataview.form.addColumn("id", "id").setPrimary();
             dataview.form.addColumn("language_id", "所属语言").setComponent("AllelorSelect", new { collection = "allelorLanguageMan" });
             dataview.form.addColumn("key", "语言唯一标识");
             dataview.form.addColumn("value", "翻译内容");

@@ -35,6 +35,7 @@ namespace Allelor.Bms.Dataviews
 
             dataview.form.title = "语言管理";
             dataview.form.name = "allelor_language";
+            dataview.form.addColumn("id", "id").setPrimary();
             dataview.form.addColumn("desc", "语言描述");
             // Options mirror the table map above; add a value to both or the list and form will
             // disagree.
