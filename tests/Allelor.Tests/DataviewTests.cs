@@ -122,11 +122,15 @@ public class DataviewTests(AppFixture app)
     public void export_csv_and_xlsx_hold_the_rows()
     {
         addRole("导出角色");
+        addRole("say \"hi\", ok");
         var csv = app.request(HttpMethod.Post, "server/data/sysRolesMan/exportCsv", new FormUrlEncodedContent([]), app.adminToken);
         var gb2312 = app.client.SendAsync(csv).Result.Content.ReadAsByteArrayAsync().Result;
         var text = Encoding.GetEncoding("GB2312").GetString(gb2312);
         Assert.StartsWith("\"父角色\",\"描述\",", text);
         Assert.Contains("\"导出角色\"", text);
+        Assert.Contains("\"say \"\"hi\"\", ok\"", text);
+        var badColumn = app.request(HttpMethod.Post, $"server/data/sysRolesMan/exportCsv?c={app.encrypt("`missing` = 1")}", new FormUrlEncodedContent([]), app.adminToken);
+        Assert.False(app.client.SendAsync(badColumn).Result.IsSuccessStatusCode);
 
         var mac = app.request(HttpMethod.Post, "server/data/sysRolesMan/exportCsv", new FormUrlEncodedContent([]), app.adminToken);
         mac.Headers.Add("User-Agent", "Mozilla/5.0 (Macintosh)");
@@ -154,6 +158,9 @@ public class DataviewTests(AppFixture app)
         var password = app.mailedPassword("new1@localhost");
         Assert.Equal("0", app.login("new1", password.toMd5())["code"]!.ToString());
         Assert.Equal("0", app.scalar("SELECT is_super FROM allelor_administrators WHERE account='new1'"));
+        var id = app.scalar("SELECT id FROM allelor_administrators WHERE account='new1'");
+        app.call(HttpMethod.Post, "server/data/sysAdminMan/save", new { id, nickName = "Renamed", email = "new1@localhost", account = "new1", password = "typed" });
+        Assert.Equal("0", app.login("new1", password.toMd5())["code"]!.ToString());
 
         var response = app.raw(HttpMethod.Post, "server/data/sysAdminMan/save", new { nickName = "Bad", email = "not an address", account = "bad1" });
         Assert.False(response.IsSuccessStatusCode);
@@ -185,6 +192,9 @@ public class DataviewTests(AppFixture app)
         var list = app.call(HttpMethod.Get, $"server/data/rolesWithRights/list?c={c}");
         Assert.Equal(recId, Assert.Single(list["data"]!)["id"]!.ToString());
         Assert.Equal("角色与栏目", app.call(HttpMethod.Post, "server/data/rolesWithRights/view/define")["data"]!["table"]!["title"]!.ToString());
+
+        storeDataview("rolesNoKeyFlag", new { form = new { name = "allelor_roles", columns = new object[] { new { name = "id" }, new { name = "desc" } } } });
+        Assert.Equal("stored role", app.call(HttpMethod.Get, $"server/data/rolesNoKeyFlag/{recId}")["data"]!["desc"]!.ToString());
     }
 
     [Fact]
@@ -278,10 +288,13 @@ public class DataviewTests(AppFixture app)
     {
         var table = new DataTable("allelor_language_library", "a");
         table.addColumn("b.desc", "语言");
-        Assert.Equal("LEFT JOIN allelor_language AS `b` ON b.id = a.language_id WHERE b.valid=1",
+        Assert.Equal("LEFT JOIN allelor_language AS `b` ON b.id = a.language_id AND b.valid=1",
             table.leftJoin(new DataTable("allelor_language", "b"), "language_id").setWhere("b.valid=1").getSelectExpr());
         Assert.Equal("RIGHT JOIN allelor_roles AS `c` ON c.id = x.role_id",
             table.rightJoin(new DataTable("allelor_roles", "c"), "x.role_id").getSelectExpr());
+
+        Assert.Equal("LEFT JOIN `allelor_parts` ON allelor_parts.id = allelor_pages.part_id",
+            new DataTable("allelor_pages", "").leftJoin(new DataTable("allelor_parts", ""), "part_id").getSelectExpr());
 
         var dataview = new Dataview { table = new DataTable("allelor_pages", "") };
         dataview.table.addColumn("route", "路由");

@@ -100,12 +100,13 @@ namespace Allelor.Bms.Controllers
 
             partSql = "";
             partSql = @"select a.`id`, max( a.route ) AS route, max( a.`desc` ) AS `desc`,
-                case when @isSuper=1 then 1 else c.allow_add end as 'allowAdd',
-                case when @isSuper=1 then 1 else c.allow_update end as 'allowUpdate',
-                case when @isSuper=1 then 1 else c.allow_delete end as 'allowDelete',
+                case when @isSuper=1 then 1 else max(c.allow_add) end as 'allowAdd',
+                case when @isSuper=1 then 1 else max(c.allow_update) end as 'allowUpdate',
+                case when @isSuper=1 then 1 else max(c.allow_delete) end as 'allowDelete',
                 max( a.code ) AS code
                 from allelor_pages a
                 left join allelor_role_page_rights as c on c.page_id = a.id
+                    and c.role_id in (select role_id from allelor_administrator_roles where administrator_id=@adminId)
                 where (a.is_delete!=1 and a.valid!=0)
                 " + (admin.isSuper == "1" ? "" : condition) + @" group by a.id order by a.id desc";
             var pages = db.query(partSql.ToString(), new { adminId = admin.id, isSuper = admin.isSuper });
@@ -134,7 +135,7 @@ namespace Allelor.Bms.Controllers
         [Route("administrators")]
         [BmsAuthorize]
         public ApiResult childAdmin(
-            AllelorAdministrator admin
+            [FromServices] AllelorAdministrator admin
             )
         {
             string pageNo = (string)Request.Query["pageNo"]!;

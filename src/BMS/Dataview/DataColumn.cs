@@ -135,8 +135,9 @@ namespace Allelor.Bms.Dataview
         public string? getDefaultValue()
         {
             string value = defaultValue.ToLowerInvariant() == null? "NULL": defaultValue;
-            // A value with "(" after any ">" is returned as is, treating it as a function call.
-            if (value.IndexOf("(") > value.IndexOf(">"))
+            // A value with "(" after any ">" and without the "expr:" prefix is returned as is,
+            // treating it as a function call.
+            if (value.IndexOf("(") > value.IndexOf(">") && value.IndexOf("expr:") != 0)
             {
                 return value;
             }

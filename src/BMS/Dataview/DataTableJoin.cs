@@ -28,7 +28,7 @@ namespace Allelor.Bms.Dataview
                 " ON " + primary + " = " + foreign;
             if (where != null && where != "")
             {
-                joinSql += " WHERE " + where;
+                joinSql += " AND " + where;
             }
             return joinSql;
         }

@@ -45,7 +45,7 @@ namespace Allelor.Bms.Dataview
             List<Dictionary<string, object?>> children= new List<Dictionary<string, object?>>();
             foreach (var frm in dataview.form.columns)
             {
-                object? valObj = formData[frm.alias];
+                object? valObj = formData.GetValueOrDefault(frm.alias);
                 if (valObj is not null)
                 {
                     string val = valObj.ToString();
@@ -106,7 +106,7 @@ namespace Allelor.Bms.Dataview
                         var recData = ((JObject)item["recData"]!).ToObject<Dictionary<string, object?>>()!;
                         if (action == "add")
                         {
-                            recData.Add(item["foreignFieldName"].ToString(), insertedId);
+                            recData[item["foreignFieldName"].ToString()] = insertedId;
                             try
                             {
                                 this.save(dv, recData);
@@ -195,7 +195,7 @@ namespace Allelor.Bms.Dataview
             {
                 sql += " " + join.getSelectExpr();
             }
-            sql += " where "+ dataview.form.alias+"." + primaryKeyFieldName + "="+ recId.ToString();
+            sql += " where "+ dataview.form.getAlias()+"." + (primaryKeyFieldName ?? dataview.form.primaryKeyFieldName) + "="+ recId.ToString();
             var res = db.query(sql);
             return res;
         }

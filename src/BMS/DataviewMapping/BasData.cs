@@ -94,8 +94,8 @@ namespace Allelor.Bms.DataviewMapping
                     foreign =
                         foreignName.Split(".").Length > 1
                             ? foreignName
-                            : alias + "." + foreignName,
-                    primary = joinTable.alias + "." + joinTable.primaryKeyFieldName,
+                            : getAlias() + "." + foreignName,
+                    primary = joinTable.getAlias() + "." + joinTable.primaryKeyFieldName,
                 };
             joins.Add(join);
             return join;

@@ -57,9 +57,8 @@ namespace Allelor.Bms.DataviewMapping
             string select = this.type.ToUpper() + " JOIN " + tableName + " ON " + primary + " = " +foreign;
             if(where!=null && where!="")
             {
-                // The condition is appended with WHERE, not AND, so any later clauses must not add
-                // their own WHERE.
-                select+=" WHERE " + where;
+                // The condition is part of the join's ON, so later joins and a WHERE may follow.
+                select+=" AND " + where;
             }
             return select;
         }

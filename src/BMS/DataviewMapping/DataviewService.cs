@@ -106,7 +106,7 @@ namespace Allelor.Bms.DataviewMapping
             {
                 sql += (" " + join.getSelectExpr());
             }
-            sql += $" WHERE `{dataview.form.alias}`.`{primaryKeyName}`={recId}";
+            sql += $" WHERE `{dataview.form.alias}`.`{primaryKeyName ?? dataview.form.primaryKeyFieldName}`={recId}";
             return db.query(sql);
         }
 
@@ -250,10 +250,10 @@ namespace Allelor.Bms.DataviewMapping
                 });
                 db.commitTransaction();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 db.rollBackTransaction();
-                throw new Exception(e.Message);
+                throw;
             }
 
             return recId;

@@ -76,7 +76,7 @@ public class AdminManDvService : DataviewService
             }
             else if (formData.ContainsKey("password"))
             {
-                formData.Remove("isSuper");
+                formData.Remove("password");
             }
 
             var id = base.save(formData,operatorId);
@@ -98,10 +98,10 @@ public class AdminManDvService : DataviewService
             db.commitTransaction();
             return id;
         }
-        catch (Exception e)
+        catch (Exception)
         {
             db.rollBackTransaction();
-            throw new Exception(e.Message);
+            throw;
         }
      
 

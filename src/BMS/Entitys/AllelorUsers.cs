@@ -59,7 +59,7 @@ namespace Allelor.Bms.Entitys
         /// <summary>
         /// Column type text is passed to the database as written.
         /// </summary>
-        [SugarColumn(ColumnName = "birthday", ColumnDescription = "生日", ColumnDataType = "datatime")]
+        [SugarColumn(ColumnName = "birthday", ColumnDescription = "生日", ColumnDataType = "datetime")]
         public DateTime? birthday { get; set; }
 
 

@@ -33,11 +33,11 @@ public class BmsUploadService
         string fileName = file.FileName;
         var suffix = fileName.Substring(fileName.LastIndexOf(".") + 1);
         string year = DateTime.Now.ToString("yyyy/MM/dd") + "/";
-        if (!this.suffix.Split(',').Contains(suffix))
+        if (!this.suffix.Split(',').Contains(suffix, StringComparer.OrdinalIgnoreCase))
         {
             throw new Exception("违法上传！");
         }
-        fileName = isRandomFileName ? $"{Guid.NewGuid().ToString()}.{suffix}" : fileName.Substring(fileName.LastIndexOf("/") + 1);
+        fileName = isRandomFileName ? $"{Guid.NewGuid().ToString()}.{suffix}" : fileName.Substring(fileName.LastIndexOfAny(new[] { '/', '\\' }) + 1);
 
 
         string uri = $"{saveDir}{year}";

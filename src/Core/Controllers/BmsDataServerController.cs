@@ -199,7 +199,7 @@ public class BmsDataServerController : ControllerBase
     /// <param name="formData"></param>
     [Route("data/{name}/exportCsv")]
     [HttpPost]
-    public async void exportCsv(string name,[FromForm]Dictionary<string,string> formData)
+    public async Task exportCsv(string name,[FromForm]Dictionary<string,string> formData)
     {
         
         string agent = Request.Headers["User-Agent"].ToString();
@@ -227,7 +227,7 @@ public class BmsDataServerController : ControllerBase
                 }
                 
                 Response.Clear();
-                Response.Headers.Add("content-disposition", "attachment; filename=fileName.csv");//告诉浏览器，作为文件下载
+                Response.Headers.Add("content-disposition", $"attachment; filename*=UTF-8''{Uri.EscapeDataString(fileName)}.csv");//告诉浏览器，作为文件下载
                 Response.ContentType = "application/excel"; 
 
 
@@ -237,7 +237,7 @@ public class BmsDataServerController : ControllerBase
                         buf.Append(CSV_ROW_SEPARATOR);
                         foreach(var field in fields)
                         {
-                            buf.Append($"\"{item[field]}\"").Append(CSV_COLUMN_SEPARATOR);
+                            buf.Append($"\"{item[field]?.ToString().Replace("\"", "\"\"")}\"").Append(CSV_COLUMN_SEPARATOR);
                         }
                     }
                 };
