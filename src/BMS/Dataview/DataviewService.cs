@@ -25,7 +25,7 @@ namespace Allelor.Bms.Dataview
         /// <summary>
         /// 数据视图构建者
         /// </summary>
-        public DataviewBuider dataviewBuider { get; set; }
+        public DataviewBuilder dataviewBuilder { get; set; }
         /// <summary>
         /// 包含关联视图数据保存
         /// 如果formdata 包含关联视图数据以及其它一对多视图数据，此方法将自动完成
@@ -95,7 +95,7 @@ namespace Allelor.Bms.Dataview
                 {
                     var con = children[i];
                     var data = (List<Dictionary<string, object?>>)con["changeData"];
-                    var dv = dataviewBuider.build(con["dataview"].ToString());
+                    var dv = dataviewBuilder.build(con["dataview"].ToString());
                     if (dv is null)
                     {
                         throw new Exception("关联视图配置错误,修改失败!");

@@ -3,12 +3,12 @@ using Allelor.Core.Ioc;
 namespace Allelor.Bms.Dataviews
 {
     /// <summary>
-    /// Maps roles to extended rights; the class name keeps its spelling.
+    /// Maps roles to extended rights.
     /// </summary>
     [AllelorService("allelorRoleExtendedRights")]
-    public class RoleExtndedRightDvService : DataviewMapping.DataviewService
+    public class RoleExtendedRightDvService : DataviewMapping.DataviewService
     {
-        public RoleExtndedRightDvService()
+        public RoleExtendedRightDvService()
         {
             // 配置 table 属性
             dataview = new DataviewMapping.Dataview();

@@ -4,9 +4,9 @@ using Allelor.Core.Ioc;
 namespace Allelor.Bms.Dataviews;
 
 [AllelorService("allelorExtendedRights")]
-public class ExtndedRightDvService : DataviewService
+public class ExtendedRightDvService : DataviewService
 {
-    public ExtndedRightDvService()
+    public ExtendedRightDvService()
     {
 
         dataview = new Dataview();

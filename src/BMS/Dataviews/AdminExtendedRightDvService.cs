@@ -4,9 +4,9 @@ using Allelor.Core.Ioc;
 namespace Allelor.Bms.Dataviews;
 
 [AllelorService("allelorAdminExtendedRights")]
-public class AdminExtndedRightDvService : DataviewService
+public class AdminExtendedRightDvService : DataviewService
 {
-    public AdminExtndedRightDvService()
+    public AdminExtendedRightDvService()
     {
         dataview = new Dataview();
         dataview.table.title = "系统管理员的扩展权限";

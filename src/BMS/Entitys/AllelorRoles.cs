@@ -7,7 +7,7 @@ namespace Allelor.Bms.Entitys
     // 角色表
 
     [SugarTable("allelor_roles")]
-    internal class AllelorToles : BasEntity
+    internal class AllelorRoles : BasEntity
     {
         /// <summary>
         /// Roles form a tree through parentRoleId; null marks a top-level role.

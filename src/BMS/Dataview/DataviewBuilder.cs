@@ -9,18 +9,18 @@ namespace Allelor.Bms.Dataview
     /// 数据视图生成器,用于生成dataview实体，静态dataview将从json定义中生成,动态的将从数据库读取
     /// </summary>
     [AllelorComponent]
-    public class DataviewBuider
+    public class DataviewBuilder
     {
         /// <summary>
         /// 数据库操作
         /// </summary>
         public DbClient db { get; set; }
-        private  Dictionary<string,Dataview> _dataviewCatch = new Dictionary<string, Dataview>();
+        private  Dictionary<string,Dataview> _dataviewCache = new Dictionary<string, Dataview>();
         public Dataview? build(string name)
         {
-            if (_dataviewCatch.ContainsKey(name) && _dataviewCatch[name]!=null)
+            if (_dataviewCache.ContainsKey(name) && _dataviewCache[name]!=null)
             {
-                return _dataviewCatch[name];
+                return _dataviewCache[name];
             }
             else
             {
