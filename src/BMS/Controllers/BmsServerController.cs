@@ -44,8 +44,8 @@ namespace Allelor.Bms.Controllers
             return ApiResult.toSuccess(db.query(sql, new { dataBase = db.database}));
         }
 
-        [HttpGet("db/{tabelName}/fields")]
-        public ApiResult getFieldsByTableName(string tabelName)
+        [HttpGet("db/{tableName}/fields")]
+        public ApiResult getFieldsByTableName(string tableName)
         {
             string sql = @"SELECT TABLE_NAME AS table_name, COLUMN_NAME `name`, 
                         COLUMN_COMMENT `desc`, DATA_TYPE `type`,
@@ -53,8 +53,8 @@ namespace Allelor.Bms.Controllers
                         CASE `IS_NULLABLE`  WHEN 'NO' THEN 1 ELSE 0 END `required`,
                         CASE `COLUMN_KEY`  WHEN 'PRI' THEN 1 ELSE 0 END `primary`
                         FROM information_schema.`COLUMNS`
-                        WHERE TABLE_NAME = @tabelName and TABLE_SCHEMA = @tableSchema";
-            return ApiResult.toSuccess(db.query(sql, new { tabelName = tabelName, tableSchema = db.database }));
+                        WHERE TABLE_NAME = @tableName and TABLE_SCHEMA = @tableSchema";
+            return ApiResult.toSuccess(db.query(sql, new { tableName = tableName, tableSchema = db.database }));
         }
     }
 }

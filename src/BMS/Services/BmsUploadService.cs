@@ -32,7 +32,7 @@ public class BmsUploadService
         }
         string fileName = file.FileName;
         var suffix = fileName.Substring(fileName.LastIndexOf(".") + 1);
-        string year = DateTime.Now.ToString("yyyy/MM/dd") + "/";
+        string datePath = DateTime.Now.ToString("yyyy/MM/dd") + "/";
         if (!this.suffix.Split(',').Contains(suffix, StringComparer.OrdinalIgnoreCase))
         {
             throw new Exception("违法上传！");
@@ -40,7 +40,7 @@ public class BmsUploadService
         fileName = isRandomFileName ? $"{Guid.NewGuid().ToString()}.{suffix}" : fileName.Substring(fileName.LastIndexOfAny(new[] { '/', '\\' }) + 1);
 
 
-        string uri = $"{saveDir}{year}";
+        string uri = $"{saveDir}{datePath}";
         string uriAccessPath = string.IsNullOrEmpty(accessDir) ? saveDir : accessDir;
 
 
@@ -54,7 +54,7 @@ public class BmsUploadService
             file.CopyTo(fs);
         }
 
-        return uriAccessPath + year + fileName;
+        return uriAccessPath + datePath + fileName;
     }
 
 }

@@ -35,7 +35,7 @@ public class BmsDataServerController : ControllerBase
     [HttpGet("data/{name}/list")]
     public ApiResult getDataList(string name)
     {
-        var recid = (string)Request.Query["c"];
+        var conditions = (string)Request.Query["c"];
         var orders = (string)Request.Query["o"];
         var pageNum = (string)Request.Query["pn"];
         var pageSize = (string)Request.Query["pc"];
@@ -50,7 +50,7 @@ public class BmsDataServerController : ControllerBase
         var dataviewService = this.dataviewServiceFactory.build(name);
         if(dataviewService != null)
         {
-            return dataviewService.getTableList(pageNum,pageSize,recid,orders);
+            return dataviewService.getTableList(pageNum,pageSize,conditions,orders);
         }
         else
         {
@@ -67,18 +67,18 @@ public class BmsDataServerController : ControllerBase
     [HttpPost("data/operation/batch")]
     public ApiResult dataBatchOperation([FromBody]Dictionary<string,object> data,[FromServices]AdminDto admin)
     {
-        List<Dictionary<string, Object>> b = null;
+        List<Dictionary<string, Object>> operations = null;
         if(data.ContainsKey("data") && data["data"] != null)
         {
-            b = JsonConvert.DeserializeObject<List<Dictionary<string, Object>>>(data["data"].ToString());
+            operations = JsonConvert.DeserializeObject<List<Dictionary<string, Object>>>(data["data"].ToString());
         }
 
-        if(b != null)
+        if(operations != null)
         {
             this.db.beginTransaction();
             try
             {
-                b.ForEach(x =>
+                operations.ForEach(x =>
                 {
                     if(x["dataview"] == null || x["dataview"].ToString() == "" || x["changeData"] == null || x["changeData"].ToString() == "")
                     {
@@ -148,7 +148,7 @@ public class BmsDataServerController : ControllerBase
     /// <param name="name"></param>
     /// <returns></returns>
     [HttpPost("data/{name}/save")]
-    public ApiResult savaData(String name,[FromBody]Dictionary<string,Object> data,[FromServices]AdminDto admin)
+    public ApiResult saveData(String name,[FromBody]Dictionary<string,Object> data,[FromServices]AdminDto admin)
     {
 
         var service = this.dataviewServiceFactory.build(name);
@@ -179,7 +179,7 @@ public class BmsDataServerController : ControllerBase
         {
             if(!string.IsNullOrEmpty(recId))
             {
-                return ApiResult.toSuccess().addData("count",service.delete(recId.ToString(),admin.id.ToString()));
+                return ApiResult.toSuccess().addData("count",service.delete(recId,admin.id.ToString()));
             }
             else if(!string.IsNullOrEmpty(conditionsStr))
             {
@@ -278,7 +278,7 @@ public class BmsDataServerController : ControllerBase
                         var cell = row1.CreateCell(i);
                         
                         cell.SetCellType(NPOI.SS.UserModel.CellType.String);
-                        cell.SetCellValue(Convert.ToString(Convert.ToString((string)titles[i]))); //设置值
+                        cell.SetCellValue(titles[i]); //设置值
                     }
                     rowNum++;
 
