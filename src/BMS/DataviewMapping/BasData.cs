@@ -70,7 +70,7 @@ namespace Allelor.Bms.DataviewMapping
             col.title = title;
             col.name = name;
             col.alias = alias;
-            // A new column starts with an empty tableAlias, but setting name on line 611 already
+            // A new column starts with an empty tableAlias, but setting name already
             // stores the prefix, so this fills in only undotted names.
             if (String.IsNullOrEmpty(col.tableAlias))
             {

@@ -264,9 +264,8 @@ namespace Allelor.Bms.DataviewMapping
                         exprParams.Count() > 1 && !String.IsNullOrEmpty(exprParams[1])
                             ? exprParams[1]
                             : "yyyyMMddHHmmssfff";
-                    int randomLength = 5;
                     // A length that does not parse as an integer falls back to 5.
-                    randomLength =
+                    int randomLength =
                         exprParams.Count() > 2
                         && !String.IsNullOrEmpty(exprParams[2])
                         && Int32.TryParse(

@@ -12,7 +12,6 @@ namespace Allelor.Bms.DataviewMapping
             string sql = table.sql;
             if (sql == null || sql.Trim() == "")
             {
-                sql = "";
                 var columnExprArr = new List<string>();
                 var viewColumnExprArr = new List<string>();
                 foreach (var column in table.columns)
@@ -23,7 +22,7 @@ namespace Allelor.Bms.DataviewMapping
                 sql = "SELECT " + string.Join(",", columnExprArr) + " FROM " + table.getTableNameExpr();
                 foreach (DataTableJoin join in table.joins)
                 {
-                    sql += (" " + join.getSelectExpr()); ;
+                    sql += (" " + join.getSelectExpr());
                 }
                 sql = "SELECT " + string.Join(",", viewColumnExprArr) + " FROM(" + sql + ") AS VT";
             }

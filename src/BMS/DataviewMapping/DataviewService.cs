@@ -90,13 +90,11 @@ namespace Allelor.Bms.DataviewMapping
         public List<Dictionary<string, object>> getEditDataByRecID(int recId)
         {
             var columnExprArr = new List<string>();
-            var viewColumnExprArr = new List<string>();
             string primaryKeyName = null;
             foreach (var column in dataview.form.columns)
             {
                 columnExprArr.Add(column.getSelectExpr());
-                viewColumnExprArr.Add("`" + column.getAlias() + "`");
-                    if (string.IsNullOrEmpty(primaryKeyName) && column.primaryKey && column.tableAlias == dataview.form.alias)
+                if (string.IsNullOrEmpty(primaryKeyName) && column.primaryKey && column.tableAlias == dataview.form.alias)
                 {
                     primaryKeyName = column.name;
                 }
@@ -126,7 +124,7 @@ namespace Allelor.Bms.DataviewMapping
             }
 
             var recordCount = 0;
-            List<Dictionary<string, object>> resultData = db.queryPageList(sqlBuilder.toSql(), (int)short.Parse(pageNo), (int)short.Parse(recCount),out recordCount);
+            List<Dictionary<string, object>> resultData = db.queryPageList(sqlBuilder.toSql(), short.Parse(pageNo), short.Parse(recCount),out recordCount);
             return ApiResult.toSuccess(resultData).addData("total", recordCount);
         }
 
@@ -217,7 +215,7 @@ namespace Allelor.Bms.DataviewMapping
             }
             long recId = 0;
             saveData.Add("modify_administrator_id", operatorId);
-            saveData.Add("updated_at", DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss"));
+            saveData.Add("updated_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
             db.beginTransaction();
             try
             {
@@ -228,7 +226,7 @@ namespace Allelor.Bms.DataviewMapping
                 if (primaryKeyValue == null)
                 {
                     saveData.Add("create_administrator_id", operatorId);
-                    saveData.Add("created_at", DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss"));
+                    saveData.Add("created_at", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                     recId = db.insert(dataview.form.name, saveData);
                     operateLogService.writeAddLog(JsonConvert.SerializeObject(writeLogData), operatorId);
                 }

@@ -19,7 +19,7 @@ namespace Allelor.Bms.Dataviews
             dataview.table.alias = "a";
             dataview.table.addColumn("id", "id").setPrimary();
             dataview.table.addColumn("material_group_id", "分组id").hide();
-            // Without the join on line 245 the alias "b" would not exist in the query.
+            // Without the join below the alias "b" would not exist in the query.
             dataview.table.addColumn("b.desc", "groupDesc", "所属分组");
             // Type codes 1 to 6 must match the form options below; unknown codes have no label.
             dataview.table.addColumn("type", "素材类型")

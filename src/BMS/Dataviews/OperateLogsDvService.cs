@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 namespace Allelor.Bms.Dataviews
 {
     /// <summary>
-    /// Key starts with a capital V, unlike the other keys; lookups must match its case.
+    /// Key starts with a capital A, unlike most keys; lookups must match its case.
     /// </summary>
     [AllelorService("AllelorSysOperateLogsDvService")]
     public class OperateLogsDvService : DataviewMapping.DataviewService
